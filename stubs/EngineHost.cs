@@ -109,6 +109,7 @@ namespace UnityEngine
             sceneToLoad = null;
             activeSceneName = "";
             quitRequested = false;
+            // Twice, so that no button is down now or the frame before.
             ButtonControl.Advance(null);
             ButtonControl.Advance(null);
             Time.timeScale = 1f;
@@ -200,7 +201,7 @@ namespace UnityEngine
 
             if (!active)
             {
-                coroutines.ForEach(c => c.stopped |= c.owner == (object)script);
+                StopCoroutines(script);
             }
 
             bool live = active && script.enabled;
@@ -374,6 +375,11 @@ namespace UnityEngine
             coroutine.stopped = true;
         }
 
+        private static void StopCoroutines(MonoBehaviour owner)
+        {
+            coroutines.ForEach(c => c.stopped |= ReferenceEquals(c.owner, owner));
+        }
+
         internal static void QueueDestroy(Object obj)
         {
             if (!(obj is null) && !doomed.Contains(obj))
@@ -410,7 +416,7 @@ namespace UnityEngine
             {
                 if (component is MonoBehaviour script)
                 {
-                    coroutines.ForEach(c => c.stopped |= c.owner == (object)script);
+                    StopCoroutines(script);
 
                     if (script.awoken)
                     {
