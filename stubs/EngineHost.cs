@@ -88,7 +88,7 @@ namespace UnityEngine
             }
 
             coroutines.RemoveAll(c => c.stopped);
-            Scripts().ForEach(s => Run(s, "LateUpdate"));
+            scripts.ForEach(s => Run(s, "LateUpdate"));
             DestroyQueued();
 
             if (sceneToLoad != null)
