@@ -291,6 +291,13 @@ public class MainMenuController : MonoBehaviour
         gameplayStarted = false;
         pauseMenuOpen = false;
 
+        // A new run starts at day 1 with no choices; unlike RestartGame, unlocked endings stay.
+        if (GameManager.Instance != null)
+        {
+            GameManager.Instance.currentDay = 1;
+            GameManager.Instance.dailyChoices = new int[3];
+        }
+
         SceneManager.LoadScene(firstSceneName);
     }
 
@@ -301,8 +308,8 @@ public class MainMenuController : MonoBehaviour
         gameplayStarted = false;
         pauseMenuOpen = false;
 
-        // Found by name. RestartGame asks it to ResetProgress before reloading, which PlayAgain
-        // does not.
+        // Found by name. RestartGame asks it to ResetProgress before reloading, which also clears
+        // the unlocked endings that PlayAgain keeps.
         GameObject gameManagerObject = GameObject.Find("GameManager");
 
         if (gameManagerObject != null)

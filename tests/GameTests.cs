@@ -252,7 +252,9 @@ public class GameTests
 
         Do("call Menu PlayAgain", "wait 0.1");
         Assert.Equal("Corridor", Scene);
-        Assert.Equal("122", GameManager.Instance.GetChoiceCode());
+        Assert.Equal("000", GameManager.Instance.GetChoiceCode());
+        Assert.Equal(1, GameManager.Instance.currentDay);
+        Assert.True(EndingsMenuController.IsEndingUnlocked(2));
 
         Do("call Menu RestartGame", "wait 0.1");
         Assert.Equal("Corridor", Scene);
